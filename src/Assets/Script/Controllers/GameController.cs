@@ -146,6 +146,7 @@ public class GameController : MonoBehaviour {
 
 	public void RestartGame () {
 		Setup();
+		characterPrefab.GetComponent<FollowObject>().enabled = true;
 		mainCamera.gameObject.SetActive(true);
 		mainCamera.fieldOfView = 60;
 		ragdollCamera.gameObject.SetActive(false);
@@ -209,7 +210,7 @@ public class GameController : MonoBehaviour {
 
 	void LevelUp (float amount) {
 
-		if(levelProgression >= 1 && level <= levelLimit) {
+		if(levelProgression >= 1 && level < levelLimit) {
 			level ++;
 			levelProgression = amount;
 		} else {
