@@ -204,6 +204,8 @@ public class GameTests : IDisposable {
         Assert.True(game.ragdollCamera.activeInHierarchy && !game.mainCamera.gameObject.activeSelf && !Active("Body") && !Active("scoreUI"));
         Run("wait 0.2");
         Assert.Equal((1, true), (Count("♪ crash"), Active("scoreUI")));
+        Run("click buttonRestartGO");
+        Assert.True(game.characterPrefab.GetComponent<FollowObject>().enabled && !game.ragdoll.activeSelf);
     }
 
     [Fact]
