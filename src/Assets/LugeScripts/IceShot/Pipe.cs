@@ -19,7 +19,6 @@ public class Pipe : MonoBehaviour {
 	int curveSegmentCount;
 	Mesh mesh;
 
-	public float CurveRadius { get { return curveRadius; } }
 	public float CurveAngle { get { return curveAngle; } }
 	public int CurveSegmentCount { get { return curveSegmentCount; } }
 	public float RelativeRotation { get { return relativeRotation; } }
@@ -50,7 +49,7 @@ public class Pipe : MonoBehaviour {
 	}
 
 	// A point of the torus: u degrees along the curve, v radians around the pipe, at that distance from its centre line.
-	Vector3 GetPoint (float u, float v, float radius) {
+	public Vector3 GetPoint (float u, float v, float radius) {
 		Vector3 ring = new Vector3(-curveRadius + radius * Mathf.Cos(v), radius * Mathf.Sin(v), 0f);
 		return new Vector3(curveRadius, 0f, 0f) + Quaternion.Euler(0f, u, 0f) * ring;
 	}
