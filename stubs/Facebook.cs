@@ -83,8 +83,9 @@ public static class FB {
         callback?.Invoke(result);
     }
 
-    /// Each friend as the graph gives it: id, name, score or picture.
+    /// Each friend as the graph gives it: id, name, picture and any score.
     static Dictionary<string, object> Data(IEnumerable<Friend> entries) => new() {
-        ["data"] = entries.Select(f => (object)new Dictionary<string, object> { ["id"] = f.id, ["name"] = f.name, ["score"] = f.score, ["picture"] = "picture/" + f.id }).ToList()
+        ["data"] = entries.Select(f => (object)new Dictionary<string, object> { ["id"] = f.id, ["name"] = f.name, ["picture"] = "picture/" + f.id }
+            .Concat(f.score == null ? [] : [new("score", f.score)]).ToDictionary()).ToList()
     };
 }

@@ -52,7 +52,7 @@ public class FacebookManager : Singleton<FacebookManager> {
 
     List<FBProfile> Profiles(IGraphResult result) {
         return ((List<object>)result.ResultDictionary["data"]).Cast<Dictionary<string, object>>().Select(entry => new FBProfile {
-            id = (string)entry["id"], name = (string)entry["name"], score = System.Convert.ToInt32(entry["score"]), pictLink = (string)entry["picture"]
+            id = (string)entry["id"], name = (string)entry["name"], score = System.Convert.ToInt32(entry.GetValueOrDefault("score")), pictLink = (string)entry["picture"]
         }).ToList();
     }
 
