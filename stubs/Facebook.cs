@@ -85,7 +85,10 @@ public static class FB {
 
     /// Each friend as the graph gives it: id, name, picture and any score.
     static Dictionary<string, object> Data(IEnumerable<Friend> entries) => new() {
-        ["data"] = entries.Select(f => (object)new Dictionary<string, object> { ["id"] = f.id, ["name"] = f.name, ["picture"] = "picture/" + f.id }
-            .Concat(f.score == null ? [] : [new("score", f.score)]).ToDictionary()).ToList()
+        ["data"] = entries.Select(f => {
+            var entry = new Dictionary<string, object> { ["id"] = f.id, ["name"] = f.name, ["picture"] = "picture/" + f.id };
+            if (f.score != null) entry["score"] = f.score;
+            return (object)entry;
+        }).ToList()
     };
 }
