@@ -8,9 +8,9 @@ public class PlayAnim : MonoBehaviour
 
     }
 
-    public void PlayClip(string index)
+    public void PlayClip(string clipName)
     {
-        GetComponent<Animation>().Play(index);
+        GetComponent<Animation>().Play(clipName);
     }
 
     // Update is called once per frame
