@@ -113,7 +113,7 @@ public class GameController : MonoBehaviour {
 		Time.timeScale = 1f;
 
 		warmupTimeElapsed = 0;
-		warmupCurrentCount = 3;
+		warmupCurrentCount = warmupCount;
 		gameGUIController.SetWarmupText(warmupCurrentCount.ToString());
 
 		maxSpeed = 0;
